@@ -18,17 +18,17 @@ public enum Dir
 public enum PlayerInput
 {
     None = -1,
-    Up,
-    Down,
-    Left,
-    Right,
-    Accept,
-    SwipeUp,
-    SwipeDown,
-    SwipeLeft,
-    SwipeRight,
-    Start,
-    Total
+    MOVE_UP,
+    MOVE_DOWN,
+    MOVE_LEFT,
+    MOVE_RIGHT,
+    ACCEPT,
+    SWIPE_UP,
+    SWIPE_DOWN,
+    SWIPE_LEFT,
+    SWIPE_RIGHT,
+    START,
+    NUM_INPUT_ACTIONS
 }
 
 public enum SpriteEffect
