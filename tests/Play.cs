@@ -34,8 +34,9 @@ static class Play {
 		return Camera.main.transform.Find("BattleHud/" + _player + "/" + _part).GetComponent<Image>();
 	}
 
-	public static void Moves(int _player, params BattleMove.MoveType[] _types) {
-		GameObject.Find("BattleFlow").GetComponent<BattleFlow>().AddMoveCombo(_types.Select(t => new BattleMove(_player, t, 1)).ToArray());
+	// One combo for a player, as a board submits it.
+	public static void Moves(int _player, int _strength, params BattleMove.MoveType[] _types) {
+		GameObject.Find("BattleFlow").GetComponent<BattleFlow>().AddMoveCombo(_types.Select(t => new BattleMove(_player, t, _strength)).ToArray());
 	}
 
 	public static void Pulse(string _axis, float _value) {

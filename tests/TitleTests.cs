@@ -43,7 +43,9 @@ public class TitleTests {
 		Play.Run(1);
 		Assert.False(VersusSelected());
 		Input.SetAxis("Vertical0", 0.6f);
-		Play.Run(3);
+		Play.Run(1);
+		Assert.True(VersusSelected());
+		Play.Run(1);
 		Assert.True(VersusSelected());
 		Input.SetAxis("Vertical0", 0);
 		Play.Run(1);

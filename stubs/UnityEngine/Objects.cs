@@ -35,6 +35,11 @@ namespace UnityEngine {
 
 		internal Object Copy() { return (Object)MemberwiseClone(); }
 
+		internal static IEnumerable<FieldInfo> Serialized(System.Type type) {
+			return type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(System.NonSerializedAttribute)) && !f.IsInitOnly);
+		}
+
 		public static T Instantiate<T>(T original) where T : Object {
 			GameObject source = original as GameObject;
 			GameObject copy = new GameObject(source.name + "(Clone)");
@@ -43,11 +48,13 @@ namespace UnityEngine {
 			copy.transform.position = source.transform.position;
 			copy.transform.localScale = source.transform.localScale;
 			foreach (Component c in source.components) {
-				Component k = (Component)c.Copy();
+				// A script takes only the fields that the engine serializes; the rest start anew.
+				Component k = c is MonoBehaviour ? (Component)System.Activator.CreateInstance(c.GetType()) : (Component)c.Copy();
+				if (c is MonoBehaviour) {
+					foreach (FieldInfo f in Serialized(c.GetType()))
+						f.SetValue(k, f.GetValue(c));
+				}
 				k.owner = copy;
-				MonoBehaviour script = k as MonoBehaviour;
-				if (script != null)
-					script.awoken = script.started = false;
 				copy.Attach(k);
 			}
 			return copy as T;
@@ -92,8 +99,8 @@ namespace UnityEngine {
 			T c = new T();
 			c.owner = this;
 			// String fields that the engine serializes start empty, not null.
-			foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-				if (f.FieldType == typeof(string) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
+			foreach (FieldInfo f in Serialized(typeof(T))) {
+				if (f.FieldType == typeof(string) && f.GetValue(c) == null)
 					f.SetValue(c, "");
 			}
 			Attach(c);
