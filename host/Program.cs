@@ -17,7 +17,10 @@ public static class Host {
 		string scene = "TitleScene";
 		int seed = Environment.TickCount;
 		foreach (string arg in _args) {
-			if (!int.TryParse(arg, out seed))
+			int number;
+			if (int.TryParse(arg, out number))
+				seed = number;
+			else
 				scene = arg;
 		}
 		Start(scene, seed);

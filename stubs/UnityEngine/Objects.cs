@@ -61,13 +61,13 @@ namespace UnityEngine {
 		}
 
 		public static void Destroy(Object obj) {
-			Engine.Doom(obj as GameObject ?? ((Component)obj).gameObject);
+			Engine.Doom((GameObject)obj);
 		}
 
 		public static void DestroyObject(Object obj) { Destroy(obj); }
 
 		public static void DontDestroyOnLoad(Object obj) {
-			(obj as GameObject ?? ((Component)obj).gameObject).kept = true;
+			((GameObject)obj).kept = true;
 		}
 
 		public static T[] FindObjectsOfType<T>() {
