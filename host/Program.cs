@@ -31,9 +31,7 @@ public static class Host {
 			try {
 				if (!Command(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)))
 					break;
-			} catch (FormatException e) {
-				Console.WriteLine(e.Message);
-			} catch (ArgumentException e) {
+			} catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) {
 				Console.WriteLine(e.Message);
 			}
 		}
