@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// typed one command a line, and prints as text what the screen shows.
 /// </summary>
 public static class Host {
-	static string[] ICONS = { "Icon_Punch", "Icon_Kcik", "Icon_Sheild", "Icon_Dodge", "Icon_Super", "Icon_Glow" };
+	// A letter for each of the cell animations, in their order.
 	static string LETTERS = "PKBDS*";
 
 	public static int Main(string[] _args) {
@@ -80,7 +80,7 @@ public static class Host {
 	}
 
 	static char Letter(SpriteRenderer _r) {
-		int i = Array.IndexOf(ICONS, Animation(_r));
+		int i = Array.IndexOf(Scenes.CELL_ANIMATIONS, Animation(_r));
 		return i < 0 ? '?' : LETTERS[i];
 	}
 

@@ -17,7 +17,7 @@ public static class Scenes {
 	static string[] SOUNDS = { "pop1", "pop2", "woosh", "punch1", "punch2", "punch3", "punch4", "punch5", "laser1", "shieldHit", "ok", "getaway", "prelude" };
 	static string[] FIGHTER_ANIMATIONS = { "idle_", "punch_", "punchtwo_", "kick_", "kicktwo_", "hit_", "hittwo_", "dodge_", "specialgather_",
 		"specialone_", "specialtwo_", "block_", "victorystart_", "victoryloop_", "deathstart_", "deathloop_" };
-	static string[] CELL_ANIMATIONS = { "Icon_Punch", "Icon_Kcik", "Icon_Sheild", "Icon_Dodge", "Icon_Super", "Icon_Glow" };
+	public static string[] CELL_ANIMATIONS = { "Icon_Punch", "Icon_Kcik", "Icon_Sheild", "Icon_Dodge", "Icon_Super", "Icon_Glow" };
 
 	public static void Register() {
 		Engine.AddScene("TitleScene", Title);
