@@ -127,10 +127,7 @@ public class FightTests {
 
 		var swap = Play.Swap((s, lines) => true);
 		int[,] before = Play.Types(0);
-		Play.CursorTo(swap.col, swap.row);
-		Input.SetButton("Accept0", true);
-		Play.Run(2);
-		Play.Pulse(swap.dx == 1 ? "Horizontal0" : "Vertical0", swap.dx == 1 ? 1 : -1);
+		Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
 		Play.Run(4);
 		Assert.Equal(before, Play.Types(0));
 	}

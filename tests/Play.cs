@@ -56,6 +56,15 @@ static class Play {
 			Pulse("Vertical0", r - _row);
 	}
 
+	// Holds Accept0 and pushes right (_dx 1) or down, to swap the cell at the cursor.
+	public static void CursorSwap(int _col, int _row, int _dx, int _dy) {
+		CursorTo(_col, _row);
+		Input.SetButton("Accept0", true);
+		Run(2);
+		Pulse(_dx == 1 ? "Horizontal0" : "Vertical0", _dx == 1 ? 1 : -1);
+		Input.SetButton("Accept0", false);
+	}
+
 	// The cell types each board holds, from the cells' own placing.
 	public static int[,] Types(int _player) {
 		int[,] types = new int[7, 6];

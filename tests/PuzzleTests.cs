@@ -13,14 +13,6 @@ public class PuzzleTests {
 			((at.y - camera.transform.position.y) / camera.orthographicSize + 1) * Screen.height / 2, 0);
 	}
 
-	static void CursorSwap(int _col, int _row, int _dx, int _dy) {
-		Play.CursorTo(_col, _row);
-		Input.SetButton("Accept0", true);
-		Play.Run(2);
-		Play.Pulse(_dx == 1 ? "Horizontal0" : "Vertical0", _dx == 1 ? 1 : -1);
-		Input.SetButton("Accept0", false);
-	}
-
 	// Runs until the board's queue shows the combo that a pop gave.
 	static string PopFrame() {
 		for (int i = 0; i < 20 && Host.Queue(Play.Board(0)) == ""; i++)
@@ -38,7 +30,7 @@ public class PuzzleTests {
 			Assert.All(Host.Grid(Play.Board(p)).Cast<char>(), c => Assert.Equal('.', c));
 		}
 		int[,] falling = Play.Types(0);
-		CursorSwap(0, 0, 1, 0);
+		Play.CursorSwap(0, 0, 1, 0);
 		Assert.Equal(falling, Play.Types(0));
 
 		Play.Run(120);
@@ -60,7 +52,7 @@ public class PuzzleTests {
 		Assert.True(cursor.GetComponent<SpriteRenderer>().enabled);
 		Assert.Equal((Vector3)Play.Board(0).cellPos(swap.col, swap.row), cursor.position);
 
-		CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
+		Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
 		Play.Run(4);
 		Assert.Equal(before[swap.col, swap.row], Play.Types(0)[swap.col + swap.dx, swap.row + swap.dy]);
 		Play.Run(30);
@@ -74,7 +66,7 @@ public class PuzzleTests {
 		for (int how = 0; how < 3; how++) {
 			var swap = Play.MatchingSwap(10 * how + 1, (type, count) => true, false);
 			if (how == 0) {
-				CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
+				Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
 			} else if (how == 1) {
 				Play.CursorTo(swap.col, swap.row);
 				Play.Pulse(swap.dx == 1 ? "RSHorizontal0" : "RSVertical0", swap.dx == 1 ? 1 : -1);
@@ -99,7 +91,7 @@ public class PuzzleTests {
 		int[,] before = Play.Types(0);
 		(before[swap.col, swap.row], before[swap.col + swap.dx, swap.row + swap.dy]) = (before[swap.col + swap.dx, swap.row + swap.dy], before[swap.col, swap.row]);
 		int type = before[swap.lines[0].col, swap.lines[0].row];
-		CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
+		Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
 
 		string queue = PopFrame();
 		Assert.Equal(new string(LETTERS[type], 2), queue);
@@ -120,7 +112,7 @@ public class PuzzleTests {
 	[Fact]
 	public void LineOfFourBlocksBecomesOneBlockOfTwo() {
 		var swap = Play.MatchingSwap(1, (type, count) => type == Cell.TYPE_BLOCK && count == 4, false);
-		CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
+		Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
 		Assert.Equal("B", PopFrame());
 		Play.Run(2);
 		Assert.Equal("shield_1", Play.Hud(0, "BlockMeter").sprite.name);
