@@ -84,6 +84,7 @@ public class AvatarController : MonoBehaviour
     mSpecialValue = 0;
     mSpecialAttackTimeSinceDamage = 0;
     mHealth = STARTING_HEALTH;
+    mIsDodged = false;
     mGameOverAnimator.SetHidden(true);
   }
 

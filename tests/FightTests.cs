@@ -138,7 +138,8 @@ public class FightTests {
 		Audio audio = Audio.Instance;
 		Play.Moves(0, 1, Punch);
 		Play.Moves(1, 1, Punch);
-		Play.Run(60);
+		Play.Moves(1, 1, Dodge);
+		Play.Run(90);
 		Input.PressKey(KeyCode.R);
 		Play.Run(3);
 		Assert.Equal(1f, Health(0));
@@ -148,6 +149,7 @@ public class FightTests {
 
 		Play.Moves(0, 1, Punch);
 		Play.Run(2);
+		Assert.Equal(0.95f, Health(1), 3);
 		Input.SetButton("Start", true);
 		Play.Run(3);
 		Assert.Equal(1f, Health(1));
