@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Host {
 	// A letter for each of the cell animations, in their order.
-	static string LETTERS = "PKBDS*";
+	public static string LETTERS = "PKBDS*";
 
 	public static int Main(string[] _args) {
 		string scene = "TitleScene";

@@ -3,8 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class PuzzleTests {
-	static string LETTERS = "PKBDS";
-
 	static Vector3 Pixel(int _col, int _row) {
 		Camera camera = GameObject.Find("BoardCamera").GetComponent<Camera>();
 		Vector2 at = Play.Board(0).cellPos(_col, _row);
@@ -38,7 +36,7 @@ public class PuzzleTests {
 		char[,] grid = Host.Grid(Play.Board(0));
 		for (int col = 0; col < 7; col++)
 			for (int row = 0; row < 6; row++)
-				Assert.Equal(LETTERS[types[col, row]], grid[col, row]);
+				Assert.Equal(Host.LETTERS[types[col, row]], grid[col, row]);
 	}
 
 	[Fact]
@@ -94,7 +92,7 @@ public class PuzzleTests {
 		Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
 
 		string queue = PopFrame();
-		Assert.Equal(new string(LETTERS[type], 2), queue);
+		Assert.Equal(new string(Host.LETTERS[type], 2), queue);
 		int[,] after = Play.Types(0);
 		Assert.Equal(42, Object.FindObjectsOfType<Cell>().Count(c => c.m_active && c.m_board == Play.Board(0) && c.m_col >= 0));
 		foreach (var p in swap.lines)
@@ -103,7 +101,7 @@ public class PuzzleTests {
 
 		Assert.Equal(0.95f, Play.Hud(1, "HealthBar").fillAmount, 3);
 		Play.Run(11);
-		Assert.Equal("*" + LETTERS[type], Host.Queue(Play.Board(0)));
+		Assert.Equal("*" + Host.LETTERS[type], Host.Queue(Play.Board(0)));
 		Assert.Equal(0.95f, Play.Hud(1, "HealthBar").fillAmount, 3);
 		Play.Run(3);
 		Assert.Equal(0.9f, Play.Hud(1, "HealthBar").fillAmount, 3);
