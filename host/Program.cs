@@ -46,10 +46,10 @@ public static class Host {
 		Engine.EndFrame();
 	}
 
-	// Runs frames until Application.Quit is called.
-	public static void Run(int _frames) {
+	// Runs frames, of 0.02 s unless told, until Application.Quit is called.
+	public static void Run(int _frames, float _seconds = 0.02f) {
 		for (int i = 0; i < _frames && !Application.hasQuit; i++)
-			Engine.Frame();
+			Engine.Frame(_seconds);
 	}
 
 	static bool Command(string[] _words) {

@@ -25,6 +25,7 @@ public class PuzzleController : MonoBehaviour {
 	private bool			m_mouseCheck;
 	private bool			m_mouseDown;
 	private bool			m_mousePress;
+	private bool			m_inputSampled;
 	private Vector2			m_mousePos;
 	private Vector2			m_mouseLastPos;
 
@@ -149,6 +150,12 @@ public class PuzzleController : MonoBehaviour {
 	/// </summary>
 	private void FixedUpdate() {
 
+		// a second tick in one frame follows no Update, so it samples the input itself
+		if (!m_inputSampled) {
+			Update();
+		}
+		m_inputSampled = false;
+
 		// increment timer for board updator
 		m_timer++;
 
@@ -195,6 +202,7 @@ public class PuzzleController : MonoBehaviour {
 
 		// get inputs per-update
 		getInputs();
+		m_inputSampled = true;
 	}
 
 	public BattleFlow getBattleFlow() {

@@ -11,7 +11,7 @@ using Xunit;
 /// Drives the scenes as host/ does: loads them, runs frames, and sets the input between frames.
 /// </summary>
 static class Play {
-	public static void Run(int _frames) { Host.Run(_frames); }
+	public static void Run(int _frames, float _seconds = 0.02f) { Host.Run(_frames, _seconds); }
 
 	public static void Versus(int _seed) {
 		Host.Start("TitleScene", _seed);
@@ -39,11 +39,11 @@ static class Play {
 		GameObject.Find("BattleFlow").GetComponent<BattleFlow>().AddMoveCombo(_types.Select(t => new BattleMove(_player, t, _strength)).ToArray());
 	}
 
-	public static void Pulse(string _axis, float _value) {
+	public static void Pulse(string _axis, float _value, float _seconds = 0.02f) {
 		Input.SetAxis(_axis, _value);
-		Run(1);
+		Run(1, _seconds);
 		Input.SetAxis(_axis, 0);
-		Run(1);
+		Run(1, _seconds);
 	}
 
 	// Walks the cursor of player 0 to a cell, one step a pulse.
@@ -57,11 +57,11 @@ static class Play {
 	}
 
 	// Holds Accept0 and pushes right (_dx 1) or down, to swap the cell at the cursor.
-	public static void CursorSwap(int _col, int _row, int _dx, int _dy) {
+	public static void CursorSwap(int _col, int _row, int _dx, int _dy, float _seconds = 0.02f) {
 		CursorTo(_col, _row);
 		Input.SetButton("Accept0", true);
-		Run(2);
-		Pulse(_dx == 1 ? "Horizontal0" : "Vertical0", _dx == 1 ? 1 : -1);
+		Run(2, _seconds);
+		Pulse(_dx == 1 ? "Horizontal0" : "Vertical0", _dx == 1 ? 1 : -1, _seconds);
 		Input.SetButton("Accept0", false);
 	}
 

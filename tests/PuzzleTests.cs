@@ -61,20 +61,22 @@ public class PuzzleTests {
 
 	[Fact]
 	public void CursorStickAndMouseEachSwapIntoALine() {
-		for (int how = 0; how < 3; how++) {
-			var swap = Play.MatchingSwap(10 * how + 1, (type, count) => true, false);
-			if (how == 0) {
-				Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy);
-			} else if (how == 1) {
+		// Each way once at 50 frames a second, then at 25, two fixed steps a frame.
+		for (int how = 0; how < 6; how++) {
+			float seconds = how < 3 ? 0.02f : 0.04f;
+			var swap = Play.MatchingSwap(10 * (how % 3) + 1, (type, count) => true, false);
+			if (how % 3 == 0) {
+				Play.CursorSwap(swap.col, swap.row, swap.dx, swap.dy, seconds);
+			} else if (how % 3 == 1) {
 				Play.CursorTo(swap.col, swap.row);
-				Play.Pulse(swap.dx == 1 ? "RSHorizontal0" : "RSVertical0", swap.dx == 1 ? 1 : -1);
+				Play.Pulse(swap.dx == 1 ? "RSHorizontal0" : "RSVertical0", swap.dx == 1 ? 1 : -1, seconds);
 			} else {
 				Input.mousePosition = Pixel(swap.col, swap.row);
-				Play.Run(2);
+				Play.Run(2, seconds);
 				Input.SetMouseButton(0, true);
-				Play.Run(2);
+				Play.Run(2, seconds);
 				Input.mousePosition = Pixel(swap.col + swap.dx, swap.row + swap.dy);
-				Play.Run(2);
+				Play.Run(2, seconds);
 				Input.SetMouseButton(0, false);
 			}
 			Assert.NotEqual("", PopFrame());

@@ -29,12 +29,17 @@ namespace UnityEngine {
 		internal static void Doom(GameObject go) { doomed.Add(go); }
 		internal static void Load(string name) { pendingScene = name; }
 
-		// One frame: FixedUpdate, Update and LateUpdate on every enabled script, each started first.
-		public static void Frame() {
-			Call("FixedUpdate");
+		// One frame of the given length: as many FixedUpdates as the fixed steps it completes, then Update
+		// and LateUpdate, on every enabled script, each started first.
+		public static void Frame(float _seconds = Time.Step) {
+			Time.Advance(_seconds);
+			while (Time.fixedBehind >= Time.Step - 1e-5f) {
+				Call("FixedUpdate");
+				Time.fixedBehind -= Time.Step;
+				Time.fixedUnscaledTime += Time.Step;
+			}
 			Call("Update");
 			Call("LateUpdate");
-			Time.Advance();
 			Input.EndFrame();
 			EndFrame();
 		}
@@ -111,20 +116,24 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		const float Step = 0.02f;
+		internal const float Step = 0.02f;
+		internal static float fixedBehind;
 
-		public static float deltaTime { get { return Step; } }
+		public static float deltaTime { get; private set; }
 		public static float fixedDeltaTime { get { return Step; } }
-		public static float unscaledDeltaTime { get { return Step; } }
+		public static float unscaledDeltaTime { get { return deltaTime; } }
+		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float fixedUnscaledTime { get; private set; }
+		public static float fixedUnscaledTime { get; internal set; }
 
-		internal static void Advance() {
-			realtimeSinceStartup += Step;
-			fixedUnscaledTime += Step;
+		internal static void Advance(float _seconds) {
+			deltaTime = _seconds;
+			unscaledTime += _seconds;
+			realtimeSinceStartup += _seconds;
+			fixedBehind += _seconds;
 		}
 
-		internal static void Reset() { realtimeSinceStartup = fixedUnscaledTime = 0; }
+		internal static void Reset() { realtimeSinceStartup = fixedUnscaledTime = unscaledTime = fixedBehind = 0; }
 	}
 
 	public enum KeyCode { Escape, R, UpArrow, DownArrow, Return }
