@@ -154,6 +154,15 @@ public class SpriteAnimator: MonoBehaviour {
 			newAnim.looping = shouldLoop;
 			animationQueue.Enqueue(newAnim);
 
+			// One that has looped already ends with its current cycle; a finished one is paused, so
+			// it resumes to reach the queue.
+			if (didLoop && looping) {
+				timer %= numFrames / currentAnimation.frameRate;
+				didLoop = false;
+			} else if (didLoop) {
+				paused = false;
+			}
+
 			//set looping to false so the current animation ends and will switch to the new queue anim
 			looping = false;
 		}
@@ -246,10 +255,9 @@ public class SpriteAnimator: MonoBehaviour {
 
 	//Gets the timer value since the current frame started based off overall animation timer
 	public float GetFrameTimerValue() {
-		// Subtracts the start time of the current frame; at 10 fps on frame 2 with timer 0.25 this
-		// gives 0.05. While reversed, frame holds the mirrored index, so the result no longer
-		// matches.
-		return (timer - (((int)(frame % numFrames)) * (1.0f / currentAnimation.frameRate)));
+		// Subtracts the start time of the current frame, counted from the timer as Update does; at
+		// 10 fps with timer 0.25 this gives 0.05.
+		return (timer - (((int)(timer * currentAnimation.frameRate)) * (1.0f / currentAnimation.frameRate)));
 	}
 
 	public void OverrideAnimationTimer(float time) {
@@ -274,9 +282,9 @@ public class SpriteAnimator: MonoBehaviour {
 			// The frame comes from total elapsed time rather than per-step increments, so long
 			// frames skip ahead instead of lagging. At 12 fps and timer 0.5 this gives frame 6.
 			frame = (int)(timer * currentAnimation.frameRate); // the frame we want to be at
-			// Marks a loop once the raw count reaches a whole multiple of the length; it stays
-			// true until the next SetAnimation.
-			if (frame > 0 && (frame % numFrames) == 0) {
+			// Marks a loop once the raw count reaches the length; it stays true until the next
+			// SetAnimation, or QueueAnimation on a looping one.
+			if (frame >= numFrames) {
 				didLoop = true;
 			}
 			frame %= numFrames;
@@ -292,8 +300,8 @@ public class SpriteAnimator: MonoBehaviour {
 					SetAnimation(animations[anim.animationIndex], shouldLoop);
 				} else {
 					SetPaused(true);
-					// Holds on the final index, which is the last frame only when not reversed.
-					frame = numFrames-1; // go back down one frame so we don't render outside of our animation
+					// Holds on the last frame shown, index 0 when reversed.
+					frame = reverse ? 0 : numFrames-1; // go back down one frame so we don't render outside of our animation
 				}
 			}
 			SetCurrentSprite(currentAnimation.frames[frame]);

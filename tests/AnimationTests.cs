@@ -22,14 +22,24 @@ public class AnimationTests {
 		Assert.True(a.GetDidLoop());
 		Assert.True(a.GetIsPaused());
 		Assert.Equal("walk_3", Sprite(a));
+		// A hitch that jumps past the end still ends it.
+		a.Play("walk", false);
+		Play.Run(16);
+		Play.Run(1, 0.2f);
+		Assert.True(a.GetIsPaused());
+		Assert.Equal("walk_3", Sprite(a));
 
 		a.Play("walk", true);
 		Play.Run(26);
 		Assert.True(a.GetDidLoop());
 		Assert.Equal("walk_1", Sprite(a));
+		Assert.Equal(0.02f, a.GetFrameTimerValue(), 3);
 
+		// Queued after a loop, it waits for the end of the cycle.
 		a.QueueAnimation("jump", false);
-		Play.Run(20);
+		Play.Run(13);
+		Assert.Equal("walk_3", Sprite(a));
+		Play.Run(7);
 		Assert.Equal("jump", a.GetCurrentAnimation());
 		Play.Run(22);
 		Assert.True(a.GetIsPaused());
