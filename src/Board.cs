@@ -158,7 +158,8 @@ public class Board : MonoBehaviour {
 				print(name + " took " + i + " tries to find good initial layout!");
 				break;
 			}
-			clearCells(true);
+			if (i < 499)
+				clearCells(true);
 		}
 
 		m_grabbedCell = null;
@@ -256,10 +257,10 @@ public class Board : MonoBehaviour {
 		return new Vector2(cellX(_col), cellY(_row));
 	}
 	public int getCol(float _screenX) { //get integer col of screen coordinate x
-		return (int)((_screenX - m_topLeft.x) / Cell.W);
+		return Mathf.FloorToInt((_screenX - m_topLeft.x) / Cell.W);
 	}
 	public int getRow(float _screenY) { //get integer row of screen coordinate y
-		return -(int)((_screenY - m_topLeft.y) / Cell.H);
+		return Mathf.FloorToInt((m_topLeft.y - _screenY) / Cell.H);
 	}
 	private bool isValidCell(int _col, int _row) {
 		if (_col < 0 || _col >= COLS || _row < 0 || _row >= ROWS)

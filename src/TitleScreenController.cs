@@ -86,7 +86,7 @@ public class TitleScreenController : MonoBehaviour {
 		}
 
 		// Animate selected sprite
-		float scale = 1.3f + 0.05f * Mathf.Sin(Time.fixedUnscaledTime * 10.0f);
+		float scale = 1.3f + 0.05f * Mathf.Sin(Time.unscaledTime * 10.0f);
 		mSelectedSprite.transform.localScale = new Vector3(scale, scale, 1f);
 
 		lastAnalogueValue = axis;

@@ -36,7 +36,6 @@ namespace UnityEngine {
 			while (Time.fixedBehind >= Time.Step - 1e-5f) {
 				Call("FixedUpdate");
 				Time.fixedBehind -= Time.Step;
-				Time.fixedUnscaledTime += Time.Step;
 			}
 			Call("Update");
 			Call("LateUpdate");
@@ -123,17 +122,15 @@ namespace UnityEngine {
 		public static float fixedDeltaTime { get { return Step; } }
 		public static float unscaledDeltaTime { get { return deltaTime; } }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
-		public static float fixedUnscaledTime { get; internal set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
 
 		internal static void Advance(float _seconds) {
 			deltaTime = _seconds;
 			unscaledTime += _seconds;
-			realtimeSinceStartup += _seconds;
 			fixedBehind += _seconds;
 		}
 
-		internal static void Reset() { realtimeSinceStartup = fixedUnscaledTime = unscaledTime = fixedBehind = 0; }
+		internal static void Reset() { unscaledTime = fixedBehind = 0; }
 	}
 
 	public enum KeyCode { Escape, R, UpArrow, DownArrow, Return }

@@ -78,6 +78,7 @@ namespace UnityEngine {
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
 	}
 
 	public static class Random {
