@@ -23,7 +23,7 @@ public class AvatarController : MonoBehaviour
   private static int ACTIVE_ORDERINLAYER = 2;
   private static float ATTACK_MOVE_AMOUNT = 2;
   private static float ATTACK_SEPERATION = 4;
-  private static float BLOCK_MOVE_AMOUT = 1;
+  private static float BLOCK_MOVE_AMOUNT = 1;
   private static float HIT_PAUSE_TIME = 0.1f;
   private static int STARTING_HEALTH = 20;
   public static int SPECIAL_METER_CAPACITY = 5;
@@ -161,7 +161,7 @@ public class AvatarController : MonoBehaviour
 	mFlippable.Flip();
 	// Dodging while already dodged cancels the dodge rather than giving the enemy one.
 	if(mIsDodged){
-	  EndDdoge();
+	  EndDodge();
 	} else {
 	  mEnemy.OnDodged();
 	}
@@ -294,7 +294,7 @@ public class AvatarController : MonoBehaviour
     }
     float knockback = ATTACK_MOVE_AMOUNT;
     if(blocked){
-      knockback = BLOCK_MOVE_AMOUT;
+      knockback = BLOCK_MOVE_AMOUNT;
       ChangeState(AvatarState.Block);
     } else {
       ChangeState(AvatarState.Hit);
@@ -323,7 +323,7 @@ public class AvatarController : MonoBehaviour
       bool blocked = mEnemy.OnHitByAttack(1, true);
       float knockback = ATTACK_MOVE_AMOUNT;
       if(blocked){
-	knockback = BLOCK_MOVE_AMOUT;
+	knockback = BLOCK_MOVE_AMOUNT;
       }
       pos.x += knockback * mFlippable.GetFacingX();
       transform.position = pos;
@@ -347,9 +347,9 @@ public class AvatarController : MonoBehaviour
     mRenderer.sortingOrder = IDLE_ORDERINLAYER;
     // A dodge ends once a combo with an attack is done, whichever side was dodged.
     if(mIsDodged && mDidAttackThisCombo){
-      EndDdoge();
+      EndDodge();
     } else if (mEnemy.IsDodged() && mDidAttackThisCombo){
-      mEnemy.EndDdoge ();
+      mEnemy.EndDodge ();
     }
   }
 
@@ -386,7 +386,7 @@ public class AvatarController : MonoBehaviour
     mFlippable.CheckFlip(transform.position.x - mEnemy.transform.position.x);
   }
 	
-  public void EndDdoge(){
+  public void EndDodge(){
     mIsDodged = false;
     mFlippable.CheckFlip(mEnemy.transform.position.x - transform.position.x);
   }
