@@ -232,8 +232,8 @@ public class AvatarController : MonoBehaviour
     }
 
     mHud.SetBlockHealth(mPlayerIndex, mBlockHealth);
-    mHud.SetHealthPerc(mPlayerIndex, (float)mHealth / (float)STARTING_HEALTH);
-    mHud.SetSpecialPerc(mPlayerIndex, (float)mSpecialValue / (float)SPECIAL_METER_CAPACITY);
+    mHud.SetHealthPerc(mPlayerIndex, (float)mHealth / STARTING_HEALTH);
+    mHud.SetSpecialPerc(mPlayerIndex, (float)mSpecialValue / SPECIAL_METER_CAPACITY);
   }
 
   public void StartMove(BattleMove _move){

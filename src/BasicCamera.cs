@@ -31,7 +31,7 @@ public class BasicCamera : MonoBehaviour
     float cameraHeight = mCamera.orthographicSize;
     // Half-width of the orthographic view: orthographicSize is half the height, so with size 5 and
     // aspect 1.6 this gives 8.
-    float cameraWidth = (float)cameraHeight * mCamera.aspect;
+    float cameraWidth = cameraHeight * mCamera.aspect;
 
     //lerp to target position
     Vector2 newTarget = Vector2.Lerp (transform.position, mTarget, Time.fixedDeltaTime * camSpeed);

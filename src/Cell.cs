@@ -209,7 +209,7 @@ public class Cell : MonoBehaviour
       m_popTimer++;
       // The pop lasts 30 updates: scale grows by up to 0.5 while alpha fades to 0, then the cell
       // goes back to the pool.
-      float t = (float)m_popTimer / (float)time;
+      float t = (float)m_popTimer / time;
       float scale = Util.easeFastToSlow (t) * 0.5f; 
       transform.localScale = new Vector2 (BASE_SCALE + scale, BASE_SCALE + scale);
       float alpha = 1.0f * (1.0f - Util.easeFastToSlow (t));

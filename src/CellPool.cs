@@ -25,7 +25,7 @@ public class CellPool : MonoBehaviour
     m_curId = 0;
     m_timer = 0;
     for (int i = 0; i < m_capacity; i++) {
-      GameObject obj = (GameObject)GameObject.Instantiate (cellPrefab);
+      GameObject obj = GameObject.Instantiate (cellPrefab);
       obj.hideFlags = HideFlags.HideInHierarchy;
       m_cellList [i] = obj.GetComponent<Cell> ();
       m_cellList [i].construct ();

@@ -198,7 +198,7 @@ public class PuzzleController : MonoBehaviour {
 		}
 
 		// update mouse position in world space
-		m_mousePos = (Vector2)m_camera.ScreenToWorldPoint( new Vector3( Input.mousePosition.x , Input.mousePosition.y , Camera.main.nearClipPlane ) );
+		m_mousePos = m_camera.ScreenToWorldPoint( new Vector3( Input.mousePosition.x , Input.mousePosition.y , Camera.main.nearClipPlane ) );
 
 		// get inputs per-update
 		getInputs();
