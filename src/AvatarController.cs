@@ -151,9 +151,7 @@ public class AvatarController : MonoBehaviour
       }
     } else if(mState == AvatarState.Dodging)	{
       if(mStateTimer == 0){
-	float cameraOffsetX = mRenderer.bounds.center.x;
-	string anim = "dodge_";
-	mAnimator.Play(anim, false);
+	mAnimator.Play("dodge_", false);
 	Vector3 newPos = transform.position;
 	// Jumps to ATTACK_SEPERATION units past the enemy on its facing side, then turns around.
 	newPos.x = mEnemy.transform.position.x + mFlippable.GetFacingX() * ATTACK_SEPERATION;
@@ -196,8 +194,7 @@ public class AvatarController : MonoBehaviour
 	if(mSpecialAttackTimeSinceDamage > 0.15){
 	  mSpecialAttackTimeSinceDamage = 0;
 	  if(!mIsDodged){
-	    bool blocked = false;
-	    mEnemy.OnHitByAttack(1, blocked, false);
+	    mEnemy.OnHitByAttack(1, false, false);
 	  }
 	}
 	if(mAnimator.GetDidLoop()){
@@ -207,8 +204,7 @@ public class AvatarController : MonoBehaviour
     } else if(mState == AvatarState.Block){
       if(mStateTimer == 0){
 	Audio.playSound ("shieldHit", 0, 1.0f);
-	string anim = "block_";
-	mAnimator.Play(anim, false);
+	mAnimator.Play("block_", false);
       }
       if(mAnimator.GetDidLoop()){
 	ChangeState(AvatarState.Idle);

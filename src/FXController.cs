@@ -44,7 +44,7 @@ public class FXController : MonoBehaviour {
   void Update () {
     // Checking started avoids using the animator before Start has fetched it.
     if(started && animator.GetDidLoop() && !loops){
-      DestroyObject(this.gameObject.transform.gameObject);
+      DestroyObject(this.gameObject);
     }
   }
 }

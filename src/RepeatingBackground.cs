@@ -16,8 +16,8 @@ public class RepeatingBackground : MonoBehaviour {
 	void Start ()
 	{
 		// Requires children named BG1 and BG2, each with a SpriteRenderer.
-		bg1 = transform.Find("BG1").transform;
-		bg2 = transform.Find("BG2").transform;
+		bg1 = transform.Find("BG1");
+		bg2 = transform.Find("BG2");
 		bg1Renderer = bg1.GetComponent<SpriteRenderer>();
 		bg2Renderer = bg2.GetComponent<SpriteRenderer>();
 
