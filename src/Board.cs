@@ -120,7 +120,7 @@ public class Board : MonoBehaviour {
 				m_aiMoves[col, row].clear();
 			}
 		}
-		m_aiBuffer = new int[4];
+		m_aiBuffer = new int[(int)Dir.Total];
 
 		m_lineMatch = true;
 		if (m_lineMatch)
@@ -299,7 +299,7 @@ public class Board : MonoBehaviour {
 			if (val < m_cellChances[i])
 				return i;
 		}
-		return -1;
+		return Cell.TYPE_NONE;
 	}
 
 	private void finalizeNewCells(bool _delete) {
@@ -796,7 +796,7 @@ public class Board : MonoBehaviour {
 				if (valid) {
 					copyCells();
 					swapCells(col, row, swapCol, swapRow);
-					m_swapDir = (Dir)(((int)m_swapDir + 2) % 4); //opposite direction
+					m_swapDir = (Dir)(((int)m_swapDir + 2) % (int)Dir.Total); //opposite direction
 				} else {
 					m_grabbedCell = null;
 					m_swapDir = Dir.None;

@@ -52,11 +52,11 @@ public class PuzzleController : MonoBehaviour {
 
 		print("doing puzzlecontroller construct");
 
-		m_boards = new Board [2];
+		m_boards = new Board [MAX_PLAYERS];
 		m_boards[0] = board1.GetComponent<Board>();
 		m_boards[1] = board2.GetComponent<Board>();
 
-		m_cellPools = new CellPool [2];
+		m_cellPools = new CellPool [MAX_PLAYERS];
 		m_cellPools[0] = cellPool1.GetComponent<CellPool>();
 		m_cellPools[1] = cellPool2.GetComponent<CellPool>();
 
