@@ -746,10 +746,10 @@ public class Board : MonoBehaviour {
 		m_cursorX = Mathf.Clamp(m_cursorX, 0, COLS-1);
 		m_cursorY = Mathf.Clamp(m_cursorY, 0, ROWS-1);
 
-		float funcTrack = 0.85f + 0.15f * Mathf.Sin(Time.realtimeSinceStartup * 15f);
+		float cursorAlpha = 0.85f + 0.15f * Mathf.Sin(Time.realtimeSinceStartup * 15f);
 
 		m_cursorSprite.transform.position = cellPos(m_cursorX, m_cursorY);
-		m_cursorSprite.GetSpriteRenderer().color = new Color(1f, 1f, 1f, funcTrack);
+		m_cursorSprite.GetSpriteRenderer().color = new Color(1f, 1f, 1f, cursorAlpha);
 		m_cursorSprite.SetHidden(!m_usedCursor);
 	}
 
