@@ -76,7 +76,7 @@ public static class Host {
 	}
 
 	static string Animation(SpriteRenderer _r) {
-		return _r.sprite.name.TrimEnd("0123456789".ToCharArray()).TrimEnd('_');
+		return _r.sprite ? _r.sprite.name.TrimEnd("0123456789".ToCharArray()).TrimEnd('_') : "none";
 	}
 
 	static char Letter(SpriteRenderer _r) {
@@ -120,8 +120,8 @@ public static class Host {
 	public static string Show() {
 		StringBuilder text = new StringBuilder("== " + Engine.sceneName + " ==\n");
 		if (Engine.sceneName == "TitleScene") {
-			bool single = GameObject.Find("SinglePlayer").transform.localScale.x > GameObject.Find("Versus").transform.localScale.x;
-			text.Append(single ? "[Single Player]  Versus\n" : " Single Player  [Versus]\n");
+			float single = GameObject.Find("SinglePlayer").transform.localScale.x, versus = GameObject.Find("Versus").transform.localScale.x;
+			text.Append(single > versus ? "[Single Player]  Versus\n" : single < versus ? " Single Player  [Versus]\n" : " Single Player   Versus\n");
 		} else {
 			Board[] boards = { GameObject.Find("Board1").GetComponent<Board>(), GameObject.Find("Board2").GetComponent<Board>() };
 			char[][,] grids = boards.Select(Grid).ToArray();
@@ -150,9 +150,9 @@ public static class Host {
 				text.AppendFormat("fighter {0}: {1,-14} x {2,6:0.00} facing {3,-5}  health {4:0.00} special {5:0.00} block {6}\n",
 					p, Animation(fighter.Find("Sprite").GetComponent<SpriteRenderer>()), fighter.position.x,
 					fighter.localScale.x > 0 ? "right" : "left", side.Find("HealthBar").GetComponent<Image>().fillAmount,
-					side.Find("PowerupBar").GetComponent<Image>().fillAmount, meter.enabled ? int.Parse(meter.sprite.name.Substring(7)) + 1 : 0);
+					side.Find("PowerupBar").GetComponent<Image>().fillAmount, meter.enabled && meter.sprite ? int.Parse(meter.sprite.name.Substring(7)) + 1 : 0);
 			}
-			foreach (SpriteRenderer banner in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "GameOver" && r.enabled))
+			foreach (SpriteRenderer banner in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "GameOver" && r.enabled && r.sprite))
 				text.Append("banner: " + Animation(banner) + "\n");
 		}
 		AudioSource song = UnityEngine.Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.loop && s.isPlaying);

@@ -23,7 +23,11 @@ public class TitleTests {
 		GameSettings settings = GameSettings.Instance;
 		Audio audio = Audio.Instance;
 		Input.PressKey(KeyCode.Return);
-		Play.Run(2);
+		Play.Run(1);
+		string screen = Host.Show();
+		Assert.StartsWith("== GameScene ==", screen);
+		Assert.DoesNotContain("banner", screen);
+		Play.Run(1);
 
 		Assert.Equal("GameScene", Engine.sceneName);
 		Assert.Equal(GameSettings.GameMode.Versus, settings.SeletedGameMode);
@@ -33,6 +37,9 @@ public class TitleTests {
 		Play.Run(400);
 		Assert.False(Play.Board(1).transform.Find("Cursor").GetComponent<SpriteRenderer>().enabled);
 		Assert.Equal(before, Play.Types(1));
+		Input.PressKey(KeyCode.Escape);
+		Play.Run(1);
+		Assert.Equal(" Single Player   Versus", Host.Show().Split('\n')[1]);
 	}
 
 	[Fact]
